@@ -4,6 +4,7 @@ using System.Text;
 
 using Microsoft.Win32;
 using System.Reflection;
+using System.IO;
 
 namespace Valnorex.MSBuildShellExtension.DomainModel {
 	/// <summary>
@@ -161,7 +162,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 								string tmpLocation = Assembly.GetExecutingAssembly().Location;
 								// The logger assembly is expected in the same folder as this
 								// assembly.
-								string location = tmpLocation.Substring(0, tmpLocation.LastIndexOf(@"\"));
+								string location = Path.GetDirectoryName(tmpLocation);
 								cmdBuilder.Append(" /l:MSBuildErrorListLogger,\"" + location + @"\MSBuildShellExtension.dll" + "\"");
 							}
 							cmdBuilder.Append("\" & exit");

@@ -6,6 +6,11 @@ using Microsoft.Build.Framework;
 namespace GarvoNor.MSBuildProfiler
 {
     /// <summary>
+    /// Handles the end of profiling; build is the root of the finished tree.
+    /// </summary>
+    public delegate void ProfilerFinishedEventHandler(Build build);
+
+    /// <summary>
     /// A profiler for Ms Build
     /// </summary>
     public class MSBuildProfiler

@@ -13,8 +13,8 @@ namespace Valnorex.MSBuildShellExtension.Configurator
     /// </summary>
     public class ExtensionsControl : UserControl
     {
-        private Extension currentSelected;
-        private readonly IList<Extension> extensions;
+        private DomainModel.Extension currentSelected;
+        private readonly IList<DomainModel.Extension> extensions;
         private IContainer components;
         private ListBox extensionsListBox;
         private Button removeButton;
@@ -36,12 +36,12 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         {
             InitializeComponent();
             extensions = DomainModelFacade.Instance.Extensions;
-            foreach (Extension extension in extensions)
+            foreach (DomainModel.Extension extension in extensions)
             {
                 extensionsListBox.Items.Add(extension);
             }
             
-            foreach (Target target in DomainModelFacade.Instance.Targets)
+            foreach (DomainModel.Target target in DomainModelFacade.Instance.Targets)
             {
                 targetsListView.Items.Add(target.Title);
             }
@@ -65,7 +65,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         /// </summary>
         private void extensionsListBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            var extension = (Extension)extensionsListBox.SelectedItem;
+            var extension = (DomainModel.Extension)extensionsListBox.SelectedItem;
             if (extension != null)
             {
                 clearChecked();
@@ -81,7 +81,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                     dotNetVersionComboBox.SelectedItem = extension.DotNetVersion;
                 }
 
-                foreach (Target target in extension.Targets)
+                foreach (DomainModel.Target target in extension.Targets)
                 {
                     foreach (ListViewItem lvi in targetsListView.Items)
                     {
@@ -105,14 +105,14 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         private void targetsListView_VisibleChanged(object sender, EventArgs e)
         {
             targetsListView.Items.Clear();
-            foreach (Target target in DomainModelFacade.Instance.Targets)
+            foreach (DomainModel.Target target in DomainModelFacade.Instance.Targets)
             {
                 targetsListView.Items.Add(target.Title);
             }
 
             if (currentSelected != null)
             {
-                foreach (Target target in currentSelected.Targets)
+                foreach (DomainModel.Target target in currentSelected.Targets)
                 {
                     foreach (ListViewItem lvi in targetsListView.Items)
                     {
@@ -140,7 +140,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                     if (listViewItem.Checked)
                     {
                         var present = false;
-                        foreach (Target target in currentSelected.Targets)
+                        foreach (DomainModel.Target target in currentSelected.Targets)
                         {
                             if (target.Title.Equals(listViewItem.Text))
                             {
@@ -154,7 +154,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
 
                         if (!present)
                         {
-                            foreach (Target target in DomainModelFacade.Instance.Targets)
+                            foreach (DomainModel.Target target in DomainModelFacade.Instance.Targets)
                             {
                                 if (target.Title.Equals(listViewItem.Text))
                                 {
@@ -168,8 +168,8 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                     {
                         // Removals are collected first so Targets is not changed while it is being
                         // enumerated.
-                        var targetsToRemove = new List<Target>();
-                        foreach (Target target in currentSelected.Targets)
+                        var targetsToRemove = new List<DomainModel.Target>();
+                        foreach (DomainModel.Target target in currentSelected.Targets)
                         {
                             if (target.Title.Equals(listViewItem.Text))
                             {
@@ -177,7 +177,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                             }
                         }
 
-                        foreach (Target target in targetsToRemove)
+                        foreach (DomainModel.Target target in targetsToRemove)
                         {
                             currentSelected.Targets.Remove(target);
                             currentSelected.Modified = true;
@@ -195,7 +195,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         {
             if (extensionsListBox.SelectedIndex != -1)
             {
-                var extension = (Extension)extensionsListBox.SelectedItem;
+                var extension = (DomainModel.Extension)extensionsListBox.SelectedItem;
                 // The extension is only flagged and stays in the shared list, so the deletion can
                 // be saved later.
                 extension.Deleted = true;
@@ -242,7 +242,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                 return;
             }
             errorProvider1.SetError(fileExtensionTextBox, "");
-            foreach (Extension extension in extensionsListBox.Items)
+            foreach (DomainModel.Extension extension in extensionsListBox.Items)
             {
                 if (extension.FileExtension.Equals(fileExtensionTextBox.Text))
                 {
@@ -261,7 +261,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             }
             errorProvider1.SetError(dotNetVersionComboBox, "");
 
-            IList<Target> targets = new List<Target>();
+            IList<DomainModel.Target> targets = new List<DomainModel.Target>();
             foreach (ListViewItem lvi in targetsListView.Items)
             {
                 if (lvi.Checked)

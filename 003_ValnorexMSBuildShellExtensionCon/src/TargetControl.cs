@@ -12,7 +12,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
     /// </summary>
     public class TargetControl : UserControl
     {
-        private Target currentSelected;
+        private DomainModel.Target currentSelected;
 
         public TargetControl()
         {
@@ -25,8 +25,8 @@ namespace Valnorex.MSBuildShellExtension.Configurator
 
             // The combo boxes are filled before any item is selected. The selection handler sets
             // SelectedItem, and a value that is not in the list matches nothing.
-            this.verbosityComboBox.Items.AddRange(MSBuildConvertions.GetAllVerbosities());
-            this.configurationComboBox.Items.AddRange(MSBuildConvertions.GetAllConfigurations());
+            this.verbosityComboBox.Items.AddRange(DomainModel.MSBuildConvertions.GetAllVerbosities());
+            this.configurationComboBox.Items.AddRange(DomainModel.MSBuildConvertions.GetAllConfigurations());
 
             this.targetsListBox.Focus();
 
@@ -40,7 +40,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
 
         private void contextMenuItemsListBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            var target = (Target)targetsListBox.SelectedItem;
+            var target = (DomainModel.Target)targetsListBox.SelectedItem;
             // SelectedItem is null after the selection is cleared, either by index -1 in new mode
             // or by a removal. The fields and currentSelected are then left as they were.
             if (target != null)
@@ -82,13 +82,13 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         private void verbosityComboBox_Validated(object sender, EventArgs e)
         {
             if (currentSelected != null && !verbosityComboBox.SelectedItem.Equals(currentSelected.Verbosity))
-                currentSelected.Verbosity = (Verbosity)verbosityComboBox.SelectedItem;
+                currentSelected.Verbosity = (DomainModel.Verbosity)verbosityComboBox.SelectedItem;
         }
 
         private void configurationComboBox_Validated(object sender, EventArgs e)
         {
             if (currentSelected != null && !configurationComboBox.SelectedItem.Equals(currentSelected.Configuration))
-                currentSelected.Configuration = (Configuration)configurationComboBox.SelectedItem;
+                currentSelected.Configuration = (DomainModel.Configuration)configurationComboBox.SelectedItem;
         }
 
         private void configurationComboBox_Validating(object sender, System.ComponentModel.CancelEventArgs e)
@@ -104,7 +104,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         {
             if (targetsListBox.SelectedIndex != -1)
             {
-                var target = (Target)targetsListBox.Items[targetsListBox.SelectedIndex];
+                var target = (DomainModel.Target)targetsListBox.Items[targetsListBox.SelectedIndex];
                 target.Deleted = true;
                 targetsListBox.Items.Remove(target);
 
@@ -171,7 +171,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             errorProvider1.SetError(configurationComboBox, "");
 
             StateController.ChangeState(new AddContextMenuItemState(this));
-            Target newTarget = DomainModelFacade.Instance.AddTarget(titleTextBox.Text, targetTextBox.Text, (Verbosity)verbosityComboBox.SelectedItem, (Configuration)configurationComboBox.SelectedItem, showErrorListCheckBox.Checked);
+            DomainModel.Target newTarget = DomainModelFacade.Instance.AddTarget(titleTextBox.Text, targetTextBox.Text, (DomainModel.Verbosity)verbosityComboBox.SelectedItem, (DomainModel.Configuration)configurationComboBox.SelectedItem, showErrorListCheckBox.Checked);
             newTarget.Modified = true;
             targetsListBox.Items.Add(newTarget);
             // Selecting the new item raises SelectedIndexChanged, which makes it currentSelected
@@ -186,13 +186,13 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         private void verbosityComboBox_Validated_1(object sender, EventArgs e)
         {
             if (currentSelected != null)
-                currentSelected.Verbosity = (Verbosity)verbosityComboBox.SelectedItem;
+                currentSelected.Verbosity = (DomainModel.Verbosity)verbosityComboBox.SelectedItem;
         }
 
         private void configurationComboBox_Validated_1(object sender, EventArgs e)
         {
             if (currentSelected != null)
-                currentSelected.Configuration = (Configuration)configurationComboBox.SelectedItem;
+                currentSelected.Configuration = (DomainModel.Configuration)configurationComboBox.SelectedItem;
         }
 
         private void targetTextBox_Validated_1(object sender, EventArgs e)
@@ -526,7 +526,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
 
                 // Defaults for a new target are Normal verbosity, Release configuration and the
                 // error list shown. These values must be in the combo box lists to be selected.
-                targetControl.verbosityComboBox.SelectedItem = Verbosity.Normal;
+                targetControl.verbosityComboBox.SelectedItem = DomainModel.Verbosity.Normal;
                 targetControl.verbosityComboBox.Enabled = true;
 
                 targetControl.showErrorListCheckBox.Checked = true;
@@ -540,7 +540,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                 targetControl.titleTextBox.Focus();
 
                 targetControl.configurationComboBox.Enabled = true;
-                targetControl.configurationComboBox.SelectedItem = Configuration.Release;
+                targetControl.configurationComboBox.SelectedItem = DomainModel.Configuration.Release;
             }
         }
     }
