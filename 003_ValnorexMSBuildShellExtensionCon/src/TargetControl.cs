@@ -335,6 +335,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             this.configurationComboBox.Size = new Size(244, 21);
             this.configurationComboBox.TabIndex = 6;
             this.configurationComboBox.Validated += new EventHandler(this.configurationComboBox_Validated_1);
+            this.configurationComboBox.Validating += new CancelEventHandler(this.configurationComboBox_Validating);
             // 
             // label6
             // 
@@ -377,6 +378,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             this.verbosityComboBox.Size = new Size(244, 21);
             this.verbosityComboBox.TabIndex = 5;
             this.verbosityComboBox.Validated += new EventHandler(this.verbosityComboBox_Validated_1);
+            this.verbosityComboBox.Validating += new CancelEventHandler(this.verbosityComboBox_Validating);
             // 
             // label5
             // 
