@@ -139,6 +139,44 @@ namespace Tests
         }
 
         [Fact]
+        public void TypedVerbosityThatIsNoLevelIsRefused()
+        {
+            AddTarget("build", "Build");
+            Target build = DomainModelFacade.Instance.FindTargetByTitle("build");
+            build.Modified = false;
+            form.Show();
+            Field<ListBox>(Targets, "targetsListBox").SelectedItem = build;
+            // Typing a word that is no level leaves no item selected.
+            var verbosity = Field<ComboBox>(Targets, "verbosityComboBox");
+            verbosity.SelectedIndex = -1;
+            verbosity.Text = "loud";
+
+            // The refusal shows a modal message box; a timer running in its loop closes it.
+            int shown = 0;
+            var closer = new Timer { Interval = 100 };
+            closer.Tick += (sender, e) =>
+            {
+                foreach (Form open in Application.OpenForms)
+                {
+                    if (open.Modal)
+                    {
+                        shown++;
+                        open.Close();
+                        return;
+                    }
+                }
+            };
+            closer.Start();
+            bool valid = form.ValidateChildren();
+            closer.Dispose();
+            form.Dispose();
+            Assert.False(valid);
+            Assert.Equal(1, shown);
+            Assert.Equal(Verbosity.Normal, build.Verbosity);
+            Assert.False(build.Modified);
+        }
+
+        [Fact]
         public void EditedTargetAloneIsModifiedAndSaved()
         {
             AddTarget("build", "Build");
