@@ -61,6 +61,15 @@ namespace Tests
             facade = NewFacade();
             Assert.Equal("build", facade.Targets.Single().Title);
             Assert.Equal(Verbosity.Quiet, facade.Targets.Single().Verbosity);
+
+            // Deleted and added again under the same title, saved with the extensions not read.
+            Registry.SetValue(Root + @"\Extensions\proj", "Targets", "build");
+            facade.Targets.Single().Deleted = true;
+            AddTarget("build", "Compile", Verbosity.Quiet, Configuration.Debug, false);
+            facade.Save();
+            Assert.Equal("Compile", Value(Root + @"\Targets\build", "MSBuildTarget"));
+            Assert.Contains("/t:Compile ", Command("proj", "build"));
+            Assert.Equal("build", Value(Root + @"\Extensions\proj", "Targets"));
         }
 
         [Fact]
@@ -122,6 +131,8 @@ namespace Tests
             Editor notepad = NewFacade().Editors.Single();
             Assert.Equal("notepad", notepad.Title);
             Assert.True(notepad.DefaultEditor);
+            DomainModelFacade.Instance.Save();
+            Assert.Equal("notepad", Value(Root, "SelectedTemplate"));
             notepad.Deleted = true;
             DomainModelFacade.Instance.Save();
             Assert.Null(Value(Root + @"\Templates", "notepad"));

@@ -30,7 +30,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 				// An editor is default only when its name equals the stored value exactly.
 				res.Add(new Editor(title, targetAndArguments, title.Equals(activeEditorName)));
 			}
-			
+			key.Close();
 			return res;
 		}
 
@@ -43,6 +43,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 			// The fallback is used only when the value is absent; an empty value left by
 			// DeleteDefaultEditor is returned as empty.
 			string title = (string)Registry.GetValue(key.ToString(), "SelectedTemplate", "Visual Studio 2005");
+			key.Close();
 			return title;
 		}
 
@@ -57,10 +58,12 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 				DeleteSubValueIfExists(templatesKey, editor.Title);
 				if (!editor.Deleted) {
 					templatesKey.SetValue(editor.Title, editor.TargetAndArguments);
-					if (editor.DefaultEditor) {
-						SaveDefaultEditor(editor);
-					}
 				}
+				templatesKey.Close();
+			}
+			// Written for an unchanged editor too, since Save clears the stored default first.
+			if (!editor.Deleted && editor.DefaultEditor) {
+				SaveDefaultEditor(editor);
 			}
 		}		
 
@@ -84,7 +87,9 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 					// The bool is stored as a string, e.g. "True", which GetTargets reads back
 					// with bool.Parse.
 					Registry.SetValue(key.ToString(), "ShowLogger", target.ShowErrorList);
+					key.Close();
 				}
+				mainKey.Close();
 			}
 		}
 
@@ -108,6 +113,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 				Target t = new Target(s, target, verbosity, configuration, showErrorList);
 				ret.Add(t);
 			}
+			mainKey.Close();
 			return ret;
 		}
 
@@ -127,8 +133,10 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 					StringBuilder builder = new StringBuilder();
 					foreach (Target t in extension.Targets) {
 						// Titles are joined with ';', so a title containing ';' is split into
-						// other names when read back.
-						builder.Append(t.Title + ";");
+						// other names when read back. A deleted target is left out.
+						if (!t.Deleted) {
+							builder.Append(t.Title + ";");
+						}
 					}
 					Registry.SetValue(key.ToString(), "Targets", builder.ToString().TrimEnd(';'));
 					if (string.IsNullOrEmpty(extension.DotNetVersion)) {
@@ -137,6 +145,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 						extension.DotNetVersion = "v2.0.50727";
 					}
 					Registry.SetValue(key.ToString(), "DotNetVersion", extension.DotNetVersion);
+					key.Close();
 					// Shell entries are written under HKEY_CLASSES_ROOT, so the command appears
 					// for every file of this extension.
 					RegistryKey shell = Registry.ClassesRoot.OpenSubKey(@"SystemFileAssociations\." + extension.FileExtension + @"\shell", true);
@@ -167,6 +176,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 							}
 							cmdBuilder.Append("\" & exit");
 							Registry.SetValue(targetKey.ToString(), "", cmdBuilder.ToString());
+							targetKey.Close();
 							
 						}						
 					}
@@ -176,7 +186,9 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 					// Cleared only after the removals are written, so Modified turns false when
 					// nothing is pending.
 					extension.ToDeleteTargets.Clear();
+					shell.Close();
 				}
+				extKey.Close();
 			}
 		}
 
@@ -188,8 +200,10 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 		public IList<Extension> GetExtensions(IList<Target> targets) {
 			IDictionary<string, Target> tmpDic = new Dictionary<string, Target>();
 			foreach (Target t in targets) {
-				// Duplicate titles throw here.
-				tmpDic.Add(t.Title, t);
+				// A deleted target gives way to a target added again under its title.
+				if (!t.Deleted || !tmpDic.ContainsKey(t.Title)) {
+					tmpDic[t.Title] = t;
+				}
 			}
 			IList<Extension> ret = new List<Extension>();
 			RegistryKey extKey = Registry.CurrentUser.OpenSubKey("Software\\Valnorex\\MSBuildShellExtension\\Extensions");
@@ -212,6 +226,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 				Extension extension = new Extension(s, dotNetVersion, includedTargets);
 				ret.Add(extension);
 			}
+			extKey.Close();
 			return ret;
 		}
 		#endregion
@@ -242,6 +257,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 			// Opened read-only; Registry.SetValue writes through the full path instead.
 			RegistryKey cu = Registry.CurrentUser.OpenSubKey("Software\\Valnorex\\MSBuildShellExtension");
 			Registry.SetValue(cu.ToString(), "SelectedTemplate", editor.Title);
+			cu.Close();
 		}
 
 		public void DeleteDefaultEditor() {
@@ -249,6 +265,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 			// An empty name matches no editor, so no editor is default until one is saved as
 			// default.
 			Registry.SetValue(cu.ToString(), "SelectedTemplate", "");
+			cu.Close();
 		}
 		#endregion
     }

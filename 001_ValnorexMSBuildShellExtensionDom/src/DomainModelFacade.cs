@@ -139,8 +139,8 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 		public void Save() {
 			ConfigRegistryProvider provider = new ConfigRegistryProvider();
 			if (editors != null) {
-				// The default editor value is cleared first, so if no saved editor has
-				// DefaultEditor set the stored default stays empty.
+				// The default editor value is cleared first, so if no editor has DefaultEditor
+				// set the stored default stays empty.
 				provider.DeleteDefaultEditor();
 				foreach (Editor editor in editors) {
 					provider.SaveEditor(editor);
@@ -156,7 +156,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 			if (extensions != null || targets != null) {
 				if (extensions == null) {
 					// Loading here means the extension list is built against the full target list,
-					// including deleted targets.
+					// including deleted targets, so their menu entries are removed.
 					extensions = new ConfigRegistryProvider().GetExtensions(targets);
 				}
 				foreach (Extension extension in extensions) {
