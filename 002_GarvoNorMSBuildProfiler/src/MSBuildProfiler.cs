@@ -178,8 +178,9 @@ namespace GarvoNor.MSBuildProfiler
         {
             Properties = new Dictionary<object, object>();
             // Each element is cast to DictionaryEntry, so properties must yield only such entries;
-            // a null sequence throws here, and a repeated key makes Add throw.
-            foreach (System.Collections.DictionaryEntry property in properties)
+            // a null sequence, sent when properties are not forwarded, adds none, and a repeated
+            // key makes Add throw.
+            foreach (System.Collections.DictionaryEntry property in properties ?? new System.Collections.DictionaryEntry[0])
             {
                 Properties.Add(property.Key, property.Value);
             }
