@@ -138,18 +138,20 @@ namespace Tests
             Assert.Single(DomainModelFacade.Instance.Extensions);
         }
 
-        [Fact]
-        public void TypedVerbosityThatIsNoLevelIsRefused()
+        [Theory]
+        [InlineData("verbosityComboBox")]
+        [InlineData("configurationComboBox")]
+        public void TypedValueThatIsNoEntryIsRefused(string comboBox)
         {
             AddTarget("build", "Build");
             Target build = DomainModelFacade.Instance.FindTargetByTitle("build");
             build.Modified = false;
             form.Show();
             Field<ListBox>(Targets, "targetsListBox").SelectedItem = build;
-            // Typing a word that is no level leaves no item selected.
-            var verbosity = Field<ComboBox>(Targets, "verbosityComboBox");
-            verbosity.SelectedIndex = -1;
-            verbosity.Text = "loud";
+            // Typing a word that is no entry leaves no item selected.
+            var combo = Field<ComboBox>(Targets, comboBox);
+            combo.SelectedIndex = -1;
+            combo.Text = "loud";
 
             // The refusal shows a modal message box; a timer running in its loop closes it.
             int shown = 0;
@@ -173,6 +175,7 @@ namespace Tests
             Assert.False(valid);
             Assert.Equal(1, shown);
             Assert.Equal(Verbosity.Normal, build.Verbosity);
+            Assert.Equal(Configuration.Release, build.Configuration);
             Assert.False(build.Modified);
         }
 

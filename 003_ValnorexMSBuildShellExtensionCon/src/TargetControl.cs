@@ -153,8 +153,9 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             }
             errorProvider1.SetError(targetTextBox, "");
 
-            // The combo boxes are checked by their Text, not by their SelectedItem.
-            if (string.IsNullOrEmpty(verbosityComboBox.Text))
+            // The combo boxes are checked by their SelectedItem, which the casts below need; text
+            // that is no entry of the list leaves none.
+            if (verbosityComboBox.SelectedItem == null)
             {
                 errorProvider1.SetError(verbosityComboBox, "Verbosity cannot be empty.");
                 verbosityComboBox.Focus();
@@ -162,7 +163,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             }
             errorProvider1.SetError(verbosityComboBox, "");
 
-            if (string.IsNullOrEmpty(configurationComboBox.Text))
+            if (configurationComboBox.SelectedItem == null)
             {
                 errorProvider1.SetError(configurationComboBox, "Configuration cannot be empty.");
                 configurationComboBox.Focus();
