@@ -82,6 +82,15 @@ namespace Tests
             {
                 Assert.True(item.FinishTime >= item.StartTime, item.ItemName);
             }
+
+            // With MSBuild's 17.12 changes turned off, a project started without properties
+            // hands the logger null for them.
+            Environment.SetEnvironmentVariable("MSBUILDDISABLEFEATURESFROMVERSION", "17.12");
+            source.StartBuild();
+            source.StartProject("b.proj", null);
+            source.FinishProject("b.proj");
+            source.FinishBuild();
+            Assert.Empty(((Project)build.Children.Single()).Properties);
         }
 
         [Fact]
