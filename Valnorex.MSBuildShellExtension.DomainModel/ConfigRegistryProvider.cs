@@ -168,10 +168,9 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 							cmdBuilder.Append("/v:" + MSBuildConvertions.VerbosityEnumToString(t.Verbosity) + " ");
 							cmdBuilder.Append("/p:Configuration=" + MSBuildConvertions.ConfigurationEnumToString(t.Configuration));
 							if (t.ShowErrorList) {
-								string tmpLocation = Assembly.GetExecutingAssembly().Location;
 								// The logger assembly is expected in the same folder as this
 								// assembly.
-								string location = Path.GetDirectoryName(tmpLocation);
+								string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 								cmdBuilder.Append(" /l:MSBuildErrorListLogger,\"" + location + @"\MSBuildShellExtension.dll" + "\"");
 							}
 							cmdBuilder.Append("\" & exit");
@@ -198,11 +197,11 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 		/// <param name="targets">The currently existing targets.</param>
 		/// <returns>The list of extensions</returns>
 		public IList<Extension> GetExtensions(IList<Target> targets) {
-			IDictionary<string, Target> tmpDic = new Dictionary<string, Target>();
+			IDictionary<string, Target> targetsByTitle = new Dictionary<string, Target>();
 			foreach (Target t in targets) {
 				// A deleted target gives way to a target added again under its title.
-				if (!t.Deleted || !tmpDic.ContainsKey(t.Title)) {
-					tmpDic[t.Title] = t;
+				if (!t.Deleted || !targetsByTitle.ContainsKey(t.Title)) {
+					targetsByTitle[t.Title] = t;
 				}
 			}
 			IList<Extension> ret = new List<Extension>();
@@ -217,8 +216,8 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 				if (includedTargetNames.Length != 1 || !includedTargetNames[0].Equals("")) {
 					foreach (string includedTargetName in includedTargetNames) {
 						// Names without a matching target are dropped without notice.
-						if (tmpDic.ContainsKey(includedTargetName)) {
-							includedTargets.Add(tmpDic[includedTargetName]);
+						if (targetsByTitle.ContainsKey(includedTargetName)) {
+							includedTargets.Add(targetsByTitle[includedTargetName]);
 						}
 					}
 				}
@@ -234,11 +233,11 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 		/// <summary>
 		/// Deletes a given subkey if it exists
 		/// </summary>
-		private static void DeleteSubKeyIfExists(RegistryKey filetypeKey, string p) {
+		private static void DeleteSubKeyIfExists(RegistryKey key, string subKeyName) {
 			// Key names are matched case-sensitively, though registry names are not.
-			foreach (string s in filetypeKey.GetSubKeyNames()) {
-				if (s.Equals(p)) {
-					filetypeKey.DeleteSubKeyTree(p);
+			foreach (string s in key.GetSubKeyNames()) {
+				if (s.Equals(subKeyName)) {
+					key.DeleteSubKeyTree(subKeyName);
 				}
 			}
 		}
@@ -255,17 +254,17 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 		}
 		public void SaveDefaultEditor(Editor editor) {
 			// Opened read-only; Registry.SetValue writes through the full path instead.
-			RegistryKey cu = Registry.CurrentUser.OpenSubKey("Software\\Valnorex\\MSBuildShellExtension");
-			Registry.SetValue(cu.ToString(), "SelectedTemplate", editor.Title);
-			cu.Close();
+			RegistryKey settingsKey = Registry.CurrentUser.OpenSubKey("Software\\Valnorex\\MSBuildShellExtension");
+			Registry.SetValue(settingsKey.ToString(), "SelectedTemplate", editor.Title);
+			settingsKey.Close();
 		}
 
 		public void DeleteDefaultEditor() {
-			RegistryKey cu = Registry.CurrentUser.OpenSubKey("Software\\Valnorex\\MSBuildShellExtension");
+			RegistryKey settingsKey = Registry.CurrentUser.OpenSubKey("Software\\Valnorex\\MSBuildShellExtension");
 			// An empty name matches no editor, so no editor is default until one is saved as
 			// default.
-			Registry.SetValue(cu.ToString(), "SelectedTemplate", "");
-			cu.Close();
+			Registry.SetValue(settingsKey.ToString(), "SelectedTemplate", "");
+			settingsKey.Close();
 		}
 		#endregion
     }

@@ -96,8 +96,7 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 			get {
 				if (targets == null) {
 					ConfigRegistryProvider provider = new ConfigRegistryProvider();
-					IList<Target> list = provider.GetTargets();
-					targets = list;
+					targets = provider.GetTargets();
 				}
 				IList<Target> res = new List<Target>();
 				foreach (Target target in targets) {
@@ -207,8 +206,8 @@ namespace Valnorex.MSBuildShellExtension.DomainModel {
 		/// <summary>
 		/// Adds a new extension.
 		/// </summary>
-		public Extension AddExtension(string fileExtension, string dotNetVersion, IList<Target> includededTargets) {
-			Extension e = new Extension(fileExtension, dotNetVersion, includededTargets);
+		public Extension AddExtension(string fileExtension, string dotNetVersion, IList<Target> includedTargets) {
+			Extension e = new Extension(fileExtension, dotNetVersion, includedTargets);
 			// Same precondition: Extensions must have been read before this is called.
 			extensions.Add(e);
 			return e;
