@@ -40,8 +40,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             {
                 // The default applies only when the value is absent; an empty string stored by
                 // DeleteDefaultEditor is returned as is and matches no editor.
-                string activeEditorName = (string)Registry.GetValue(valnorex.ToString(), "SelectedTemplate", "Visual Studio 2005");
-                return activeEditorName;
+                return (string)Registry.GetValue(valnorex.ToString(), "SelectedTemplate", "Visual Studio 2005");
             }
         }
 
@@ -71,16 +70,16 @@ namespace Valnorex.MSBuildShellExtension.Configurator
         }
 
         /// <summary>
-        /// Deletes the subkey named p, with all its children, only when it exists; the name match
-        /// is exact and case-sensitive.
+        /// Deletes the given subkey, with all its children, only when it exists; the name
+        /// match is exact and case-sensitive.
         /// </summary>
-        static void DeleteSubKeyIfExists(RegistryKey filetypeKey, string p)
+        static void DeleteSubKeyIfExists(RegistryKey key, string name)
         {
-            foreach (string subKeyName in filetypeKey.GetSubKeyNames())
+            foreach (string subKeyName in key.GetSubKeyNames())
             {
-                if (subKeyName.Equals(p))
+                if (subKeyName.Equals(name))
                 {
-                    filetypeKey.DeleteSubKeyTree(p);
+                    key.DeleteSubKeyTree(name);
                 }
             }
         }

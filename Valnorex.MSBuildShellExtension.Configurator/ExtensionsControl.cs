@@ -318,7 +318,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
 
         private void InitializeComponent()
         {
-            components = new System.ComponentModel.Container();
+            components = new Container();
             extensionsListBox = new ListBox();
             removeButton = new Button();
             newButton = new Button();
@@ -338,7 +338,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             // 
             // extensionsListBox
             // 
-            extensionsListBox.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left));
+            extensionsListBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
             extensionsListBox.FormattingEnabled = true;
             extensionsListBox.Location = new System.Drawing.Point(6, 20);
             extensionsListBox.Name = "extensionsListBox";
@@ -348,7 +348,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             // 
             // removeButton
             // 
-            removeButton.Anchor = (AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Left);
+            removeButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             removeButton.Location = new System.Drawing.Point(67, 364);
             removeButton.Name = "removeButton";
             removeButton.Size = new System.Drawing.Size(55, 23);
@@ -359,7 +359,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             // 
             // newButton
             // 
-            newButton.Anchor = (AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Left);
+            newButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             newButton.Location = new System.Drawing.Point(6, 364);
             newButton.Name = "newButton";
             newButton.Size = new System.Drawing.Size(55, 23);
@@ -379,7 +379,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             // 
             // groupBox1
             // 
-            groupBox1.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right));
+            groupBox1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             groupBox1.Controls.Add(dotNetVersionComboBox);
             groupBox1.Controls.Add(label4);
             groupBox1.Controls.Add(addButton);
@@ -418,7 +418,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             // 
             // addButton
             // 
-            addButton.Anchor = (AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right);
+            addButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             addButton.Enabled = false;
             addButton.Location = new System.Drawing.Point(202, 262);
             addButton.Name = "addButton";
@@ -430,7 +430,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             // 
             // targetsListView
             // 
-            targetsListView.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right));
+            targetsListView.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             targetsListView.CheckBoxes = true;
             targetsListView.Location = new System.Drawing.Point(5, 112);
             targetsListView.Name = "targetsListView";
@@ -452,7 +452,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             // 
             // fileExtensionTextBox
             // 
-            fileExtensionTextBox.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right));
+            fileExtensionTextBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             fileExtensionTextBox.Enabled = false;
             fileExtensionTextBox.Location = new System.Drawing.Point(5, 36);
             fileExtensionTextBox.Name = "fileExtensionTextBox";

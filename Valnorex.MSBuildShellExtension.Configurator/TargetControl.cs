@@ -38,7 +38,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
 
         #region Event Handling
 
-        private void contextMenuItemsListBox_SelectedIndexChanged(object sender, EventArgs e)
+        private void targetsListBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             var target = (DomainModel.Target)targetsListBox.SelectedItem;
             // SelectedItem is null after the selection is cleared, either by index -1 in new mode
@@ -70,7 +70,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                 currentSelected.ShowErrorList = showErrorListCheckBox.Checked;
         }
 
-        private void verbosityComboBox_Validating(object sender, System.ComponentModel.CancelEventArgs e)
+        private void verbosityComboBox_Validating(object sender, CancelEventArgs e)
         {
             if (verbosityComboBox.SelectedItem == null)
             {
@@ -91,7 +91,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
                 currentSelected.Configuration = (DomainModel.Configuration)configurationComboBox.SelectedItem;
         }
 
-        private void configurationComboBox_Validating(object sender, System.ComponentModel.CancelEventArgs e)
+        private void configurationComboBox_Validating(object sender, CancelEventArgs e)
         {
             if (configurationComboBox.SelectedItem == null)
             {
@@ -292,7 +292,7 @@ namespace Valnorex.MSBuildShellExtension.Configurator
             this.targetsListBox.Name = "targetsListBox";
             this.targetsListBox.Size = new Size(116, 264);
             this.targetsListBox.TabIndex = 0;
-            this.targetsListBox.SelectedIndexChanged += new EventHandler(this.contextMenuItemsListBox_SelectedIndexChanged);
+            this.targetsListBox.SelectedIndexChanged += new EventHandler(this.targetsListBox_SelectedIndexChanged);
             // 
             // label2
             // 
